@@ -198,7 +198,7 @@ namespace ScadaSetup.Code.Install
 
                         // если последний символ имени является разделителем каталогов,
                         // то это каталог - только создаём
-                        if (entryName[^1] != Path.DirectorySeparatorChar)
+                        if (entryName[^1] != '\\')
                             entry.ExtractToFile(destFile, true);
                     }
                 }
