@@ -33,8 +33,7 @@ namespace ScadaSetup.Code
                 property.SetValue(options.AppSelection, true);
             }
 
-            var updater = new Updater(AppDomain.CurrentDomain.BaseDirectory, options, log);
-            return updater.Run(out _) ? 0 : 1;
+            return new Updater(AppDomain.CurrentDomain.BaseDirectory, options, log).Run(out _) ? 0 : 1;
         }
     }
 }

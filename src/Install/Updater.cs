@@ -173,7 +173,6 @@ namespace ScadaSetup.Code.Install
                 string archiveDir = appItem.MainDirectory + "\\";
                 string archiveConfigDir = archiveDir + "config\\";
                 string archiveStorageDir = archiveDir + "storage\\";
-                string installDir = InstallDir;
 
                 using var fileStream = new FileStream(zipFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
                 using var archive = new ZipArchive(fileStream, ZipArchiveMode.Read);
@@ -191,7 +190,7 @@ namespace ScadaSetup.Code.Install
                         !entryName.StartsWith(archiveConfigDir, StringComparison.OrdinalIgnoreCase) &&
                         !entryName.StartsWith(archiveStorageDir, StringComparison.OrdinalIgnoreCase))
                     {
-                        string destFile = Path.Combine(installDir, entryName);
+                        string destFile = Path.Combine(InstallDir, entryName);
                         // Parent folders are created first because the archive may hold no
                         // separate entries for them.
                         Directory.CreateDirectory(Path.GetDirectoryName(destFile)!);
