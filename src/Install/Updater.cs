@@ -237,10 +237,10 @@ namespace ScadaSetup.Code.Install
                 CreateBackup();
 
                 // обновляем приложения
-                if (Options.AppSelection.Server && !UpdateApp(AppItems.Server))
-                    errors = true;
                 // Each selected application is updated independently; a failure only sets the
                 // errors flag.
+                if (Options.AppSelection.Server && !UpdateApp(AppItems.Server))
+                    errors = true;
                 if (Options.AppSelection.Comm && !UpdateApp(AppItems.Comm))
                     errors = true;
                 if (Options.AppSelection.Web && !UpdateApp(AppItems.Web))
