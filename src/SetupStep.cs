@@ -2,12 +2,10 @@ namespace ScadaSetup.Code
 {
     /// <summary>
     /// Represents a page on the setup wizard.
+    /// Pages are listed in the order the wizard shows them.
     /// </summary>
     internal enum SetupStep
     {
-        /// <summary>
-        /// Pages are listed in the order the wizard shows them.
-        /// </summary>
         Undefined,
         SetupType,
         Applications,
